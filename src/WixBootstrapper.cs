@@ -8,6 +8,8 @@ using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Microsoft.Win32;
 using Wix.Jallavex.Setup.UI.Views;
 
+[assembly: BootstrapperApplication(typeof(Wix.Jallavex.Setup.UI.WixBootstrapper))]
+
 namespace Wix.Jallavex.Setup.UI
 {
     public class WixBootstrapper : BootstrapperApplication
@@ -32,9 +34,9 @@ namespace Wix.Jallavex.Setup.UI
         protected override void Run()
         {
             this.Engine.CloseSplashScreen();
-            // Evaluated once per run; other pages read this static flag instead of querying the
-            // registry again.
-            REQUIRED_DOTNET_INSTALL = HasRequiredDotNet();
+            // Set when .NET 4.8 is missing, so the bundle has to install it. Evaluated once per run;
+            // other pages read this static flag instead of querying the registry again.
+            REQUIRED_DOTNET_INSTALL = !HasRequiredDotNet();
 
             // Only a non-full-UI uninstall turns on quiet mode; a non-full-UI install still shows
             // the full window.

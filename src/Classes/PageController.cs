@@ -88,7 +88,7 @@ namespace Wix.Jallavex.Setup.UI.Classes
             var newNode = _pageSequence.Find(newPage);
             // Returning early keeps the current view and its state instead of building a new one
             // for the same page.
-            if (newNode == _currentPage)
+            if (newNode != null && newNode == _currentPage)
                 return;
             _currentPage = newNode;
 
@@ -144,8 +144,11 @@ namespace Wix.Jallavex.Setup.UI.Classes
 
 
 
-            // A page with no branch above, such as None, sets the control to null.
-            _rootViewModel.CurrentControl = viewControl;
+            // A page with no branch above, such as None, sets the control to null. A view model
+            // that moved on to another page while it was built, as an empty configuration page
+            // does, leaves the control that the nested call set.
+            if (_currentPage == newNode)
+                _rootViewModel.CurrentControl = viewControl;
         }
         #endregion
 

@@ -66,6 +66,43 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
         }
     }
 
+    /// <summary>
+    /// Bindable row for one bundle package and the features under it.
+    /// </summary>
+    public sealed class PackageItemViewModel : Caliburn.Micro.PropertyChangedBase
+    {
+        private bool _isSelected;
+        private bool _IsCheckable = true;
+
+        public string PackageId { get; set; }
+
+        public string DisplayName { get; set; }
+
+        public string Description { get; set; }
+
+        public List<FeatureItemViewModel> FeaturesList { get; set; }
+
+        public bool IsSelected
+        {
+            get { return _isSelected; }
+            set
+            {
+                _isSelected = value;
+                this.NotifyOfPropertyChange(() => IsSelected);
+            }
+        }
+
+        public bool IsCheckable
+        {
+            get { return _IsCheckable; }
+            set
+            {
+                _IsCheckable = value;
+                this.NotifyOfPropertyChange(() => IsCheckable);
+            }
+        }
+    }
+
     public class FeaturesPageViewModel : PageViewModelBase
     {
         /// <summary>

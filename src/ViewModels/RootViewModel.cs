@@ -24,6 +24,7 @@ using ApplicationException = System.ApplicationException;
 using ComponentModel = System.ComponentModel;
 using Directory = System.IO.Directory;
 using Environment = System.Environment;
+using FeatureInfo = Wix.Jallavex.Setup.UI.Classes.FeatureInfo;
 using Path = System.IO.Path;
 using StringComparer = System.StringComparer;
 
@@ -259,6 +260,7 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
             Bootstrapper.DetectRelatedBundle += Bootstrapper_DetectRelatedBundle;
             Bootstrapper.DetectRelatedMsiPackage += Bootstrapper_DetectRelatedMsiPackage;
             Bootstrapper.PlanPackageBegin += Bootstrapper_PlanPackageBegin;
+            Bootstrapper.PlanMsiFeature += Bootstrapper_PlanMsiFeature;
             Bootstrapper.PlanPackageComplete += Bootstrapper_PlanPackageComplete;
             Bootstrapper.PlanRelatedBundle += Bootstrapper_PlanRelatedBundle;
             Bootstrapper.PlanBegin += Bootstrapper_PlanBegin;
@@ -628,6 +630,16 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
             }
         }
 
+        private void Bootstrapper_PlanMsiFeature(object sender, PlanMsiFeatureEventArgs e)
+        {
+            // During uninstall the engine's default request for each feature is kept.
+            if (IsUninstalling)
+                return;
+            var feature = PackagesList.FirstOrDefault(x => x.PackageId == e.PackageId)?.FeaturesList.FirstOrDefault(x => x.FeatureId == e.FeatureId);
+            if (feature != null)
+                e.State = feature.IsSelected ? FeatureState.Local : FeatureState.Absent;
+        }
+
         private void Bootstrapper_PlanPackageComplete(object sender, PlanPackageCompleteEventArgs e)
         {
             Trace.WriteLine(String.Format("Bootstrapper_PlanPackageComplete  PackageId {0} / State = {1} Requested = {2} ++++++++++++++++++++", e.PackageId, e.State, e.Requested));
@@ -703,7 +715,8 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
                 {
                     // The reboot outcome is recorded only in interactive mode; quiet mode just
                     // closes the view.
-                    InstallationResult = e.Restart == ApplyRestart.RestartRequired ? InstallationResult.CompleteWithReboot : InstallationResult.Completed;
+                    RestartRequired = e.Restart == ApplyRestart.RestartRequired;
+                    InstallationResult = RestartRequired ? InstallationResult.SuccessRestartRequired : InstallationResult.Success;
 
                     WixBootstrapper.BootstrapperDispatcher.BeginInvoke((Action)(() =>
                     {
@@ -731,17 +744,18 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
             // any http source when a connection is available, is told to download.
             if (e.DownloadSource.Contains("http") && !InternetConnectionValidator.IsInternetConnectionAvailabe(Bootstrapper.Engine))
             {
+                // The engine reads e.Result when this handler returns, so the cancel is set here;
+                // the dialog is queued on the dispatcher and not awaited. ApplyComplete then shows
+                // the error page.
+                e.Result = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Result.Cancel;
+                IsCancelled = true;
+                InstallationResult = InstallationResult.Canceled;
                 try
                 {
-                    // The dialog is queued on the dispatcher and not awaited, so this handler
-                    // returns to the engine before e.Result is set to Cancel. The result the
-                    // engine sees on return is whatever e.Result held at that moment.
                     WixBootstrapper.BootstrapperDispatcher.BeginInvoke((Action)(async () =>
                     {
                         Bootstrapper.Engine.Log(LogLevel.Error, Resources.NoInternetConnectionAvailable);
                         await ShowMessageAsync(Resources.Error, Resources.NoInternetConnectionAvailable, MessageDialogStyle.Affirmative);
-                        e.Result = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Result.Cancel;
-                        IsCancelled = true;
                     }));
                 }
                 catch
