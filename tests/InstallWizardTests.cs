@@ -94,6 +94,17 @@ namespace Wix.Jallavex.Setup.UI.Tests
         }
 
         [Fact]
+        public void ConfirmedCancelCancelsTheApply()
+        {
+            var root = StartWizard(BurnInstallationState.NotPresent);
+            IBootstrapperApplication burn = root.Bootstrapper;
+
+            Assert.NotEqual(Result.Cancel, burn.OnProgress(40, 20));
+            root.IsCancelled = true;
+            Assert.Equal(Result.Cancel, burn.OnProgress(50, 25));
+        }
+
+        [Fact]
         public void ConfigurationPageHidesTheGroupsOfUntickedPackages()
         {
             var root = StartWizard(BurnInstallationState.NotPresent, Package("App"), Package("Tools"));

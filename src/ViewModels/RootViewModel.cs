@@ -268,6 +268,7 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
             Bootstrapper.ApplyBegin += Bootstrapper_ApplyBegin;
             Bootstrapper.ApplyComplete += Bootstrapper_ApplyComplete;
             Bootstrapper.ApplyPhaseCount += Bootstrapper_ApplyPhaseCount;
+            Bootstrapper.Progress += Bootstrapper_Progress;
             Bootstrapper.Error += Bootstrapper_Error;
             Bootstrapper.Shutdown += Bootstrapper_Shutdown;
             Bootstrapper.ResolveSource += Bootstrapper_ResolveSource;
@@ -669,6 +670,13 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
         private void Bootstrapper_ApplyPhaseCount(object sender, ApplyPhaseCountArgs e)
         {
             Trace.WriteLine(String.Format("Bootstrapper_ApplyPhaseCount PhaseCount  {0} ++++++++++++++++++++", e.PhaseCount));
+        }
+
+        private void Bootstrapper_Progress(object sender, ProgressEventArgs e)
+        {
+            // Cancels, and rolls back, the apply once the user has confirmed the cancel.
+            if (IsCancelled)
+                e.Result = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Result.Cancel;
         }
 
         private void Bootstrapper_ApplyBegin(object sender, ApplyBeginEventArgs e)
