@@ -111,7 +111,7 @@ namespace Wix.Jallavex.Setup.UI.Tests
             root.PackagesList[0].IsSelected = false;
             typeof(RootViewModel).GetProperty("PageController").SetValue(root, new PageUiController(root));
             var pages = new ConfigurationPage { ConfigurationDetails = new List<ConfigurationInfo>() };
-            foreach (var (caption, packageIds) in new[] { ("App settings", "App"), ("Tools settings", "Tools"), ("General", null) })
+            foreach (var (caption, packageIds) in new[] { ("App settings", "App"), ("Tools settings", "Tools"), ("Shared settings", "App,Tools"), ("General", null) })
             {
                 var variable = new VariableInfo { Caption = "Folder", Name = caption.Replace(" ", "") };
                 pages.ConfigurationDetails.Add(new ConfigurationInfo { Caption = caption, PackageIds = packageIds, WixVariables = new List<VariableInfo> { variable } });

@@ -93,16 +93,16 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
                 var isHide = false;
                 if (!string.IsNullOrEmpty(item.PackageIds))
                 {
-                    // For a list such as "A,B", only the match for the last id, B, decides
-                    // visibility; an id that matches nothing leaves packageItem null and the group
-                    // stays shown.
+                    // For a list such as "A,B", the group is hidden when any listed package is
+                    // deselected; an id that matches nothing leaves packageItem null and does not
+                    // hide the group.
                     var packageIds = item.PackageIds.Split(',');
                     PackageItemViewModel packageItem = null;
                     foreach (var packageId in packageIds)
                     {
                         packageItem = this.RootViewModel.PackagesList.FirstOrDefault(e => e.PackageId == packageId);
+                        isHide |= packageItem is not null && !packageItem.IsSelected;
                     }
-                    isHide = packageItem is not null && !packageItem.IsSelected;
                 }
 
                 if (isHide)

@@ -63,7 +63,7 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
                                 {
                                     (this.Bootstrapper as WixBootstrapper).RunEXEWithPrivliges(executableFilePath);
                                 }
-                                // Restarts only on OK; on Cancel the process still exits below.
+                                // Restarts only on OK; on Cancel the window still closes below.
                                 if (System.Windows.Forms.MessageBox.Show(string.Format(Resources.InstallerWillResumeAfterReboot, this.RootViewModel.ProductVersionString), Resources.RestartNow, System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.OK)
                                 {
                                     WixBootstrapper.RestartWindows();
@@ -71,10 +71,8 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
                             }
                         }
 
-                        // Ends the process directly, without going through the normal Engine.Quit
-                        // path in Run.
-                        Environment.Exit(0);
-                        return;
+                        // Closing the window lets Run hand the apply's result to Engine.Quit.
+                        this.RootViewModel.InstallerRootView.Close();
                     }
                     , canExecuteAction: (o) =>
                     {

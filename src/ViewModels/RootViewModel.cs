@@ -702,8 +702,9 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
                 System.Threading.Monitor.Enter(this, ref lockTaken);
                 FinalResult = e.Status;
                 // An earlier Error event or a cancel takes priority over e.Status, so the error
-                // page is shown even when the engine reports success.
-                if (InstallationResult == InstallationResult.Error || InstallationResult == InstallationResult.Canceled)
+                // page is shown even when the engine reports success; with the window in use, a
+                // failed status leads there too.
+                if (InstallationResult == InstallationResult.Error || InstallationResult == InstallationResult.Canceled || (e.Status < 0 && !Bootstrapper.IsQuietMode))
                 {
                     WixBootstrapper.BootstrapperDispatcher.BeginInvoke((Action)(() =>
                     {

@@ -84,7 +84,7 @@ namespace Wix.Jallavex.Setup.UI.Classes.Configuration
             {
                 string configurationFileName = GetConfigurationPathFileName();
                 var configSerializer = new System.Xml.Serialization.XmlSerializer(typeof(Configuration));
-                using (var reader = new System.IO.FileStream(configurationFileName, System.IO.FileMode.Open))
+                using (var reader = new System.IO.FileStream(configurationFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
                 {
                     var configReader = System.Xml.XmlReader.Create(reader);
                     return (Configuration)configSerializer.Deserialize(configReader);
