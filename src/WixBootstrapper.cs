@@ -68,7 +68,7 @@ namespace Wix.Jallavex.Setup.UI
             this.Engine.Quit(this.rootView.ViewModel.FinalResult);
         }
 
-        public void RunEXEWithPrivliges(string path)
+        public void RunEXEWithPrivileges(string path)
         {
             IntPtr hwnd = new WindowInteropHelper(this.rootView).Handle;
             // The id must match an approved exe declared in the bundle; the final argument is a

@@ -121,7 +121,7 @@ namespace Wix.Jallavex.Setup.UI.Tests
             var page = new ConfigurationViewModel(root);
 
             Assert.Equal(new[] { "Tools settings", "General" }, page.ConfigurationGroups.ConvertAll(g => g.Name));
-            Assert.Equal("Folder", Assert.Single(page.ConfigurationGroups[0].ConfiguratinoItems).Caption);
+            Assert.Equal("Folder", Assert.Single(page.ConfigurationGroups[0].ConfigurationItems).Caption);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Wix.Jallavex.Setup.UI.Classes
         /// <summary>
         /// Blocks the caller for up to ten seconds while the request runs.
         /// </summary>
-        public static bool IsInternetConnectionAvailabe(Engine engine)
+        public static bool IsInternetConnectionAvailable(Engine engine)
         {
             return TestHeadRequest("http://www.google.com", engine);
         }

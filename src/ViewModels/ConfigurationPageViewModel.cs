@@ -13,19 +13,19 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
         {
             this.Description = description;
             this.Name = name;
-            this.ConfiguratinoItems = new List<ConfigurationItemViewModel>();
+            this.ConfigurationItems = new List<ConfigurationItemViewModel>();
         }
 
         public string Name { get; private set; }
 
         public string Description { get; private set; }
 
-        public List<ConfigurationItemViewModel> ConfiguratinoItems { get; private set; }
+        public List<ConfigurationItemViewModel> ConfigurationItems { get; private set; }
     }
 
     public class ConfigurationItemViewModel : ViewModelBase
     {
-        private bool _isValueRetreived;
+        private bool _isValueRetrieved;
         private string _value;
 
         public ConfigurationItemViewModel(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.BootstrapperApplication bootstrapper, string caption, string wixVariable)
@@ -48,7 +48,7 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
         {
             get
             {
-                if (!_isValueRetreived)
+                if (!_isValueRetrieved)
                 {
                     _value = this.ReadVariableFromBundle(this.WixVariable);
                     // A null or empty variable is cached as-is and never formatted.
@@ -58,7 +58,7 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
                         _value = _value.Trim('"');
                         this.WriteVariableToBundle(this.WixVariable, _value);
                     }
-                    _isValueRetreived = true;
+                    _isValueRetrieved = true;
                 }
                 return _value;
             }
@@ -114,7 +114,7 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
 
                 foreach (var configurationItem in item.WixVariables.Select(wix => new ConfigurationItemViewModel(this.Bootstrapper, wix.Caption, wix.Name)))
                 {
-                    configurationGroup.ConfiguratinoItems.Add(configurationItem);
+                    configurationGroup.ConfigurationItems.Add(configurationItem);
                 }
                 this.ConfigurationGroups.Add(configurationGroup);
             }

@@ -61,7 +61,7 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
 
                                 if (!string.IsNullOrWhiteSpace(executableFilePath))
                                 {
-                                    (this.Bootstrapper as WixBootstrapper).RunEXEWithPrivliges(executableFilePath);
+                                    (this.Bootstrapper as WixBootstrapper).RunEXEWithPrivileges(executableFilePath);
                                 }
                                 // Restarts only on OK; on Cancel the window still closes below.
                                 if (System.Windows.Forms.MessageBox.Show(string.Format(Resources.InstallerWillResumeAfterReboot, this.RootViewModel.ProductVersionString), Resources.RestartNow, System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.OK)

@@ -20,7 +20,7 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
 
         private bool _ShowLaunchJallavex;
         private bool _LaunchJallavex;
-        private bool _isInstall;
+        private bool _isInstalling;
 
         public FinishPageViewModel(RootViewModel rootViewModel)
             : base(rootViewModel)
@@ -103,10 +103,10 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
 
         public bool IsInstalling
         {
-            get { return this._isInstall; }
+            get { return this._isInstalling; }
             private set
             {
-                this._isInstall = value;
+                this._isInstalling = value;
                 this.NotifyOfPropertyChange(() => IsInstalling);
             }
         }

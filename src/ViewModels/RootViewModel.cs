@@ -751,7 +751,7 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
             Bootstrapper.Engine.Log(LogLevel.Standard, "ResolveSource Event: " + e.DownloadSource);
             // Only sources containing "http" are checked for connectivity; every other source, and
             // any http source when a connection is available, is told to download.
-            if (e.DownloadSource.Contains("http") && !InternetConnectionValidator.IsInternetConnectionAvailabe(Bootstrapper.Engine))
+            if (e.DownloadSource.Contains("http") && !InternetConnectionValidator.IsInternetConnectionAvailable(Bootstrapper.Engine))
             {
                 // The engine reads e.Result when this handler returns, so the cancel is set here;
                 // the dialog is queued on the dispatcher and not awaited. ApplyComplete then shows
@@ -800,16 +800,16 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
             if (NewerInstalledBundleVersion == null)
                 NewerInstalledBundleVersion = string.Empty;
 
-			string meessage;
+			string message;
 			try
 			{
 				// BeginInvoke returns a DispatcherOperation, which is awaitable; with an async
 				// Action it completes at the lambda's first await, not once the dialog closes.
 				await WixBootstrapper.BootstrapperDispatcher.BeginInvoke((Action)(async () =>
 				{
-					meessage = String.Format(Resources.ANewerVersionIsInstalled, NewerInstalledBundleVersion);
-					Bootstrapper.Engine.Log(LogLevel.Error, meessage);
-					if (await ShowMessageAsync(Resources.Error, meessage, MessageDialogStyle.Affirmative) == MessageDialogResult.Affirmative)
+					message = String.Format(Resources.ANewerVersionIsInstalled, NewerInstalledBundleVersion);
+					Bootstrapper.Engine.Log(LogLevel.Error, message);
+					if (await ShowMessageAsync(Resources.Error, message, MessageDialogStyle.Affirmative) == MessageDialogResult.Affirmative)
 					{
 						// The view closes only when the user confirms. With the Affirmative style,
 						// that is the only button shown.
@@ -987,7 +987,7 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
 
         private bool _ShowMessage;
 
-        public async Task<MessageDialogResult> ShowMessageAsync(string title, string meessage, MessageDialogStyle style)
+        public async Task<MessageDialogResult> ShowMessageAsync(string title, string message, MessageDialogStyle style)
         {
             // Runs on a thread-pool thread, so the property setters below raise change
             // notifications off the dispatcher thread. Callers await the returned task to block
@@ -995,7 +995,7 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
             return await Task.Run(async () =>
             {
                 MessageTitle = title;
-                MessageBody = meessage;
+                MessageBody = message;
 
                 ShowMessage = true;
                 switch (style)
