@@ -20,9 +20,6 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Action = System.Action;
-using ApplicationException = System.ApplicationException;
-using ComponentModel = System.ComponentModel;
-using Directory = System.IO.Directory;
 using Environment = System.Environment;
 using FeatureInfo = Wix.Jallavex.Setup.UI.Classes.FeatureInfo;
 using Path = System.IO.Path;
@@ -97,9 +94,6 @@ namespace Wix.Jallavex.Setup.UI.ViewModels
         {
             get
             {
-                // State is read but not used; upgrade mode is never chosen.
-                BurnInstallationState state = BurnInstallationState;
-
                 // Upgrade option is not available at the moment
                 return false;
             }
